@@ -1,0 +1,273 @@
+using ImageHandler;
+using ImageViewerPro.ClassLib;
+using log4net;
+using Microsoft.Win32;
+using Paloma;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Aspose.Imaging;
+using Aspose.Imaging.ImageOptions;
+
+namespace ImageViewerPro
+{
+    public partial class Scan_Presenter : UserControl
+    {
+        /// <summary>
+        /// The page count can only be edited for single-PDF output with a conversion type other
+        /// than "HTML"; otherwise it is disabled and reset to 1.
+        /// </summary>
+        private void radiosinglePDF_CheckedChanged(object sender, EventArgs e)
+        {
+            if (radiosinglePDF.Checked)
+            {
+                if (!cmbconversiontype.Text.Equals("HTML"))
+                {
+                    numericCount.Enabled = true;
+                }
+                else
+                {
+                    numericCount.Enabled = false;
+
+                    numericCount.Value = 1;
+                }
+            }
+            else
+            {
+                numericCount.Enabled = false;
+                numericCount.Value = 1;
+            }
+        }
+
+        private void chkpermissions_CheckedChanged(object sender, EventArgs e)
+        {
+            try
+            {
+                if (chkpermissions.Checked)
+                {
+                    Common.isPermissionPass = true;
+                    txtPermissionPass.Enabled = true;
+                    txtPermissionPass.Focus();
+                    txtPermissionPass.PasswordChar = '*';
+                }
+                else
+                {
+                    Common.isPermissionPass = false;
+                    txtPermissionPass.Text = null;
+                    txtPermissionPass.Enabled = false;
+                    // Puts back the grey placeholder and turns the password mask off so the hint
+                    // text can be read.
+                    txtPermissionPass.Text = "Enter Password Here";
+                    txtPermissionPass.ForeColor = System.Drawing.Color.Gray;
+                    txtPermissionPass.PasswordChar = '\0';
+                }
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.Error("Class Name: " + this.m_strclassName + "Function Name: radio_print_CheckedChanged()" + ex);
+            }
+        }
+
+        private void cmbconversiontype_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.KeyCode == Keys.Delete)
+                e.Handled = true;
+
+        }
+
+        /// <summary>
+        /// Swallowing every key press keeps the combo box from taking typed text, so the type can
+        /// only come from the list.
+        /// </summary>
+        private void cmbconversiontype_KeyPress(object sender, KeyPressEventArgs e)
+        {
+            e.Handled = true;
+        }
+
+        /// <summary>
+        /// Loads the file with Aspose.Imaging and saves it as JPEG in a "Converted" folder next to
+        /// the executing assembly; if the load or save throws, the file is treated as Targa
+        /// instead. Only the first successful result per source path is recorded in ConvertdFiles.
+        /// </summary>
+        private void ProcessConvertion(String p_source)
+        {            
+            var sourceFileName = p_source;
+
+            // With the tables as built, this yields one vector entry ("cdr") and one raster entry
+            // ("jpg"), so the nested loops run exactly once.
+            var (availableVectorImageFormats, availableImageFormats) = GetAvailableImageFormats();
+
+            // convert files
+            foreach (var vectorImageFormat in availableVectorImageFormats)
+            {
+                var imageFormat = vectorImageFormat.Key;
+                var vectorRasterizationOptions = vectorImageFormat.Value;               
+
+                var DocumentPathConvertd = sourceFileName;
+
+                foreach (var availableImageFormat in availableImageFormats)
+                {                   
+
+                    // the path to the documents
+
+                    var DocumentPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\Converted";
+                    if (!Directory.Exists(DocumentPath))
+                    {
+                        Directory.CreateDirectory(DocumentPath);
+                    }
+                    // The output name drops the source extension, so "a.cdr" and "a.tga" both map
+                    // to "a.jpg" and the later save overwrites the earlier one.
+                    DocumentPath = DocumentPath +"\\"+ Path.GetFileNameWithoutExtension(sourceFileName) + ".jpg";
+                    try
+                    {
+                        using (var image = Aspose.Imaging.Image.Load(DocumentPathConvertd))
+                        {
+                            // Create new instance of ImageOptionsBase
+                            Aspose.Imaging.ImageOptionsBase imageOptions = availableImageFormat.Value.Clone();
+
+                            // and set VectorRasterizationOptions if needed
+                            if (image is VectorImage)
+                            {
+                                // This is the same options instance held in the format table, not
+                                // a copy, so the page size set here stays on it for any later use.
+                                Aspose.Imaging.ImageOptions.VectorRasterizationOptions options = vectorRasterizationOptions;
+                                // The page is sized to the image's own width and height, so the
+                                // drawing is rasterized at its native size.
+                                options.PageWidth = image.Width;
+                                options.PageHeight = image.Height;
+                                imageOptions.VectorRasterizationOptions = options;
+                            }
+
+                            image.Save(DocumentPath, imageOptions);
+                            // The first recorded result for a source path is kept; a later
+                            // conversion of the same path still writes the file but leaves the
+                            // entry unchanged.
+                            if (!ConvertdFiles.ContainsKey(p_source))
+                                ConvertdFiles.Add(p_source, DocumentPath);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        try
+                        {
+                            // Targa fallback for files Aspose.Imaging could not load or save.
+                            Bitmap bitmap = TargaImage.LoadTargaImage(p_source);
+                            string ImgFormate = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\Converted\\";
+                            // Unlike the main path, this keeps the source extension, so "a.tga"
+                            // becomes "a.tga.jpg".
+                            string Imgln = Path.GetFileName(p_source + ".jpg");
+                            string Imgname = ImgFormate + Imgln;
+                            try
+                            {
+                                // Bitmap.Save with no format argument writes PNG data, even though
+                                // the name ends in ".jpg".
+                                bitmap.Save(Imgname);
+                                if (!ConvertdFiles.ContainsKey(p_source))
+                                    ConvertdFiles.Add(p_source, Imgname);
+                            }
+                            catch (Exception e)
+                            {
+
+                            }
+
+                        }
+                        catch (Exception e)
+                        {
+
+                        }
+                    }
+
+                }               
+            }
+        }
+
+        /// <summary>
+        /// Returns vector rasterization options and raster save options, each keyed by an
+        /// extension. Both multipage and base raster tables are empty, so only the extended entries
+        /// reach the result.
+        /// </summary>
+        private (Dictionary<string, VectorRasterizationOptions>, Dictionary<string, ImageOptionsBase>) GetAvailableImageFormats()
+        {
+            // 1. Raster image formats
+
+            var extendedRasterFormats = new Dictionary<string, ImageOptionsBase>
+            {
+                { "jpg", new JpegOptions() },
+            };
+
+            var multipageFormats = new Dictionary<string, (ImageOptionsBase, VectorRasterizationOptions)>();
+
+            var availableRasterFormats = new Dictionary<string, ImageOptionsBase>();
+
+            // The last ToDictionary throws on a repeated key, so no extension may appear in more
+            // than one table.
+            var availableImageFormats = multipageFormats
+                .ToDictionary(kv => kv.Key, kv => kv.Value.Item1)
+                .Union(availableRasterFormats)
+                .Concat(extendedRasterFormats)
+                .ToDictionary(kv => kv.Key, kv => kv.Value);
+
+            // 2. Vector image formats
+
+            var extendedVectorOptions = new Dictionary<string, VectorRasterizationOptions>
+            {
+                { "cdr", new CdrRasterizationOptions() },
+            };
+
+            // generate available options 
+            var availableVectorImageFormats = extendedVectorOptions
+                .Union(multipageFormats.ToDictionary(kv => kv.Key, kv => kv.Value.Item2))
+                .ToDictionary(kv => kv.Key, kv => kv.Value);
+
+            return (availableVectorImageFormats, availableImageFormats);
+        }
+        private void backgroundWorker3_DoWork(object sender, DoWorkEventArgs e)
+        {
+            // Runs on the worker thread while reading the current row's "Selected File(s)" value
+            // as the source path.
+            ProcessConvertion(Convert.ToString(Row["Selected File(s)"]));           
+        }
+
+        private void backgroundWorker3_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+        }
+
+        private void backgroundWorker4_DoWork(object sender, DoWorkEventArgs e)
+        {           
+        }
+
+        private void backgroundWorker2_DoWork(object sender, DoWorkEventArgs e)
+        {
+            form1 = new Form1();
+            PictureBox pb1 = new PictureBox();
+            pb1.Image = (System.Drawing.Image)ImageViewerPro.Properties.Resources.gears_an;
+            pb1.Location = new System.Drawing.Point(this.Width / 2 - 50, this.Height / 2 - 100);
+            pb1.Size = new System.Drawing.Size(73, 68);
+            form1.Controls.Add(pb1);
+            // ShowDialog blocks this worker until the dialog closes; RunWorkerCompleted then
+            // disposes it.
+            form1.ShowDialog();
+            
+        }
+
+        private void backgroundWorker2_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            if (!form1.IsDisposed)
+                form1.Dispose();
+        }
+        
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+    }
+}
