@@ -1,11 +1,12 @@
-using ImageHandler;
 using ImageViewerPro.ClassLib;
+using ImageViewerPro.Classes;
 using log4net;
 using Microsoft.Win32;
 using Paloma;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Data;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -13,11 +14,99 @@ using System.Reflection;
 using System.Windows.Forms;
 using Aspose.Imaging;
 using Aspose.Imaging.ImageOptions;
+using SysLocalLibrary;
 
 namespace ImageViewerPro
 {
     public partial class Scan_Presenter : UserControl
     {
+        private static readonly ILog m_objLogFile = LogManager.GetLogger(typeof(Scan_Presenter));
+        private string m_strclassName = "Scan_Presenter";
+        // Source path to the JPEG that ProcessConvertion made of it.
+        private Dictionary<string, string> ConvertdFiles = new Dictionary<string, string>();
+        private DataRow Row;
+        private Form1 form1;
+        internal DataTable m_objDataTable = new DataTable();
+        private bool flag;
+        private FileProtectionAsposePDF m_FileProtectionAsposePDF = new FileProtectionAsposePDF();
+        // The Aspose.Imaging licence file beside the executable.
+        private string m_licPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Aspose.Imaging.lic");
+        private BackgroundWorker m_oWorker1 = new BackgroundWorker();
+        private IContainer components = null;
+
+        public Scan_Presenter()
+        {
+            InitializeComponent();
+            m_objDataTable.Columns.Add("Selected File(s)");
+            gv_Files.DataSource = m_objDataTable;
+            cmbconversiontype.SelectedIndex = 0;
+        }
+
+        /// <summary>
+        /// Writes every listed image in the chosen conversion type beside its source file and
+        /// lists each written file on the Output page. A file that cannot be read is left out.
+        /// </summary>
+        private void unlockPDF()
+        {
+            List<string> lstSources = new List<string>();
+            List<System.Drawing.Image> lstImages = new List<System.Drawing.Image>();
+            try
+            {
+                lstOutputFiles.Items.Clear();
+                foreach (DataRow drow in m_objDataTable.Rows)
+                {
+                    string strSource = Convert.ToString(drow["Selected File(s)"]);
+                    System.Drawing.Image objImage = LoadImage(strSource);
+                    if (objImage == null)
+                    {
+                        m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name : unlockPDF() cannot read " + strSource);
+                        continue;
+                    }
+                    lstSources.Add(strSource);
+                    lstImages.Add(objImage);
+                }
+                foreach (string strWritten in ImageWriter.Write(lstSources, lstImages))
+                    lstOutputFiles.Items.Add(strWritten);
+            }
+            catch (Exception ex)
+            {
+                m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name : unlockPDF()" + ex);
+            }
+            finally
+            {
+                foreach (System.Drawing.Image objImage in lstImages)
+                    objImage.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Reads a listed file's image as the View page does: its text decoded from Base64, else
+        /// the file itself, else the JPEG that ProcessConvertion made of it. Null when none reads.
+        /// </summary>
+        private System.Drawing.Image LoadImage(string p_file)
+        {
+            try
+            {
+                return System.Drawing.Image.FromStream(new MemoryStream(Convert.FromBase64String(File.ReadAllText(p_file))));
+            }
+            catch (Exception)
+            {
+            }
+            try
+            {
+                return System.Drawing.Image.FromFile(p_file);
+            }
+            catch (Exception)
+            {
+            }
+            if (!ConvertdFiles.ContainsKey(p_file))
+                ProcessConvertion(p_file);
+            string strConverted;
+            if (ConvertdFiles.TryGetValue(p_file, out strConverted))
+                return System.Drawing.Image.FromFile(strConverted);
+            return null;
+        }
+
         /// <summary>
         /// The page count can only be edited for single-PDF output with a conversion type other
         /// than "HTML"; otherwise it is disabled and reset to 1.

@@ -1,6 +1,4 @@
 using ImageViewerPro.Classes;
-using ImplementLogger;
-using Logger;
 using SysFramework.Tools;
 using System;
 using System.Collections.Generic;
@@ -130,7 +128,9 @@ namespace ImageViewerPro
 
             // Invoke is synchronous, so this returns only after form1's UI thread has run the
             // empty delegate. It is skipped once form1 is disposed, because Invoke would throw
-            // then.
+            // then. The worker may not have made form1's window yet, so wait for it first.
+            while (form1 == null || !form1.IsHandleCreated)
+                System.Threading.Thread.Sleep(10);
             if (!form1.IsDisposed)
                 form1.Invoke(new MethodInvoker(delegate() {  }));
             
@@ -150,7 +150,7 @@ namespace ImageViewerPro
             }
 
             if (!form1.IsDisposed)
-                form1.Invoke(new MethodInvoker(delegate() {  }));
+                form1.Invoke(new MethodInvoker(delegate() { form1.Close(); }));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
