@@ -36,7 +36,7 @@ namespace ImageViewerPro.Tests
         }
 
         /// <summary>
-        /// photo.jpg 40x30, pic.png 50x20, shot.tga 24x16, drawing.svg 60x40, encoded.txt (the
+        /// photo.jpg 40x30, pic.png 50x20, shot.tga 24x16 (green, its bottom row blue), drawing.svg 60x40, encoded.txt (the
         /// Base64 of a 10x70 PNG); any other name gets bytes that are no image.
         /// </summary>
         private static void Make(string p_path)
@@ -51,8 +51,9 @@ namespace ImageViewerPro.Tests
                     arrTga[12] = 24;
                     arrTga[14] = 16;
                     arrTga[16] = 24;
+                    // Bottom-up: the first row stored is the blue bottom row; the rest is green.
                     for (int i = 18; i < arrTga.Length; i += 3)
-                        arrTga[i + 1] = 200;
+                        arrTga[i < 18 + 24 * 3 ? i : i + 1] = 200;
                     File.WriteAllBytes(p_path, arrTga);
                     break;
                 case "drawing.svg":

@@ -39,8 +39,21 @@ namespace ImageViewerPro.Tests
                 {
                     Assert.Equal(new Size(24, 16), objTarga.Size);
                     Assert.Equal(Color.FromArgb(0, 200, 0), ((Bitmap)objTarga).GetPixel(5, 5));
+                    Assert.Equal(Color.FromArgb(0, 0, 200), ((Bitmap)objTarga).GetPixel(5, 15));
                     Assert.Equal(new Size(60, 40), objSvg.Size);
                 }
+            }
+        }
+
+        [Fact]
+        public void NextOnASingleReadableFileWaitsForTheDialogBeforeClosingIt()
+        {
+            using (Harness objHarness = new Harness("pic.png"))
+            {
+                objHarness.Click("sysnextpage");
+                Harness.Pump(500);
+                Assert.Equal(2, objHarness.Page);
+                Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is Form1);
             }
         }
 
