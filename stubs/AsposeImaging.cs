@@ -7,7 +7,7 @@ using Svg;
 
 namespace Aspose.Imaging
 {
-    public class Image : IDisposable
+    public abstract class Image : IDisposable
     {
         public int Width { get; protected set; }
         public int Height { get; protected set; }
@@ -19,10 +19,7 @@ namespace Aspose.Imaging
             return new VectorImage(SvgDocument.Open(p_path));
         }
 
-        public virtual void Save(string p_path, ImageOptionsBase p_options)
-        {
-            throw new NotSupportedException("Only vector images can be saved");
-        }
+        public abstract void Save(string p_path, ImageOptionsBase p_options);
 
         public void Dispose()
         {

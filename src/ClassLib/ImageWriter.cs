@@ -34,7 +34,7 @@ namespace ImageViewerPro.ClassLib
             int intPerFile = Common.isSinglePDF ? p_images.Count : 1;
             for (int intFirst = 0; intFirst < p_images.Count; intFirst += intPerFile)
             {
-                List<Image> lstImages = p_images.GetRange(intFirst, Math.Min(intPerFile, p_images.Count - intFirst));
+                List<Image> lstImages = p_images.GetRange(intFirst, intPerFile);
                 string strPath = p_sources[intFirst] + (strType == "TEXT(Base64)" ? ".txt" : "." + strType.ToLower());
                 if (strType == "PDF")
                     WritePdf(strPath, lstImages);
