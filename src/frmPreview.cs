@@ -22,7 +22,7 @@ namespace ImageViewerPro
         public frmPreview()
         {
             ClientSize = new Size(700, 700);
-            StartPosition = FormStartPosition.CenterParent;
+            StartPosition = FormStartPosition.CenterScreen;
             BackColor = Color.DimGray;
             DoubleBuffered = true;
             ResizeRedraw = true;
