@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using ImageViewerPro.ClassLib;
-using ImageViewerPro.Classes;
 using log4net;
 
 namespace ImageViewerPro
@@ -56,10 +55,9 @@ namespace ImageViewerPro
                 e.Graphics.TranslateTransform((ClientSize.Width - objPage.Width * fltScale) / 2, (ClientSize.Height - objPage.Height * fltScale) / 2);
                 e.Graphics.ScaleTransform(fltScale, fltScale);
                 e.Graphics.FillRectangle(Brushes.White, 0, 0, objPage.Width, objPage.Height);
-                float fltLeft = PageLayout.Points(Common.LeftMargin);
-                float fltTop = PageLayout.Points(Common.TopMargin);
+                RectangleF objArea = PageLayout.ContentArea();
                 using (Pen objMargin = new Pen(Color.LightGray, 0))
-                    e.Graphics.DrawRectangle(objMargin, fltLeft, fltTop, objPage.Width - fltLeft - PageLayout.Points(Common.RightMargin), objPage.Height - fltTop - PageLayout.Points(Common.BottomMargin));
+                    e.Graphics.DrawRectangle(objMargin, objArea.X, objArea.Y, objArea.Width, objArea.Height);
                 int intBands = PageLayout.ImagesPerPage();
                 for (int intBand = 0; intBand < Math.Min(intBands, m_arrImages.Length); intBand++)
                     if (m_arrImages[intBand] != null)

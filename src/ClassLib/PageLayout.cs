@@ -38,19 +38,25 @@ namespace ImageViewerPro.ClassLib
         }
 
         /// <summary>
+        /// The space inside the margins.
+        /// </summary>
+        public static RectangleF ContentArea()
+        {
+            SizeF objPage = PageSize();
+            return RectangleF.FromLTRB(Points(Common.LeftMargin), Points(Common.TopMargin), objPage.Width - Points(Common.RightMargin), objPage.Height - Points(Common.BottomMargin));
+        }
+
+        /// <summary>
         /// Cuts the space inside the margins into p_bands equal bands, top to bottom, and fits an
         /// image of p_image's size into band p_band, keeping its aspect ratio, centred.
         /// </summary>
         public static RectangleF Place(SizeF p_image, int p_band, int p_bands)
         {
-            SizeF objPage = PageSize();
-            float fltLeft = Points(Common.LeftMargin);
-            float fltTop = Points(Common.TopMargin);
-            float fltWidth = objPage.Width - fltLeft - Points(Common.RightMargin);
-            float fltBand = (objPage.Height - fltTop - Points(Common.BottomMargin)) / p_bands;
-            float fltScale = Math.Min(fltWidth / p_image.Width, fltBand / p_image.Height);
+            RectangleF objArea = ContentArea();
+            float fltBand = objArea.Height / p_bands;
+            float fltScale = Math.Min(objArea.Width / p_image.Width, fltBand / p_image.Height);
             SizeF objFit = new SizeF(p_image.Width * fltScale, p_image.Height * fltScale);
-            return new RectangleF(new PointF(fltLeft + (fltWidth - objFit.Width) / 2, fltTop + p_band * fltBand + (fltBand - objFit.Height) / 2), objFit);
+            return new RectangleF(new PointF(objArea.Left + (objArea.Width - objFit.Width) / 2, objArea.Top + p_band * fltBand + (fltBand - objFit.Height) / 2), objFit);
         }
 
         /// <summary>
