@@ -23,7 +23,7 @@ namespace ImageViewerPro
         private static readonly ILog m_objLogFile = LogManager.GetLogger(typeof(Scan_Presenter));
         private string m_strclassName = "Scan_Presenter";
         // Source path to the JPEG that ProcessConvertion made of it.
-        private Dictionary<string, string> ConvertdFiles = new Dictionary<string, string>();
+        internal Dictionary<string, string> ConvertdFiles = new Dictionary<string, string>();
         private DataRow Row;
         private Form1 form1;
         internal DataTable m_objDataTable = new DataTable();
@@ -209,9 +209,10 @@ namespace ImageViewerPro
                     {
                         Directory.CreateDirectory(DocumentPath);
                     }
-                    // The output name drops the source extension, so "a.cdr" and "a.tga" both map
-                    // to "a.jpg" and the later save overwrites the earlier one.
-                    DocumentPath = DocumentPath +"\\"+ Path.GetFileNameWithoutExtension(sourceFileName) + ".jpg";
+                    // A source converted before keeps its file. A new one is named by the count of
+                    // recorded files and its file name with the extension, so sources of one name
+                    // with other extensions or from other folders never share a file.
+                    DocumentPath = ConvertdFiles.ContainsKey(p_source) ? ConvertdFiles[p_source] : DocumentPath + "\\" + ConvertdFiles.Count + "_" + Path.GetFileName(sourceFileName) + ".jpg";
                     try
                     {
                         using (var image = Aspose.Imaging.Image.Load(DocumentPathConvertd))
@@ -247,27 +248,25 @@ namespace ImageViewerPro
                             // Targa fallback for files Aspose.Imaging could not load or save.
                             Bitmap bitmap = TargaImage.LoadTargaImage(p_source);
                             string ImgFormate = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\Converted\\";
-                            // Unlike the main path, this keeps the source extension, so "a.tga"
-                            // becomes "a.tga.jpg".
-                            string Imgln = Path.GetFileName(p_source + ".jpg");
-                            string Imgname = ImgFormate + Imgln;
+                            // Named as the main path names it, so "a.tga" becomes "0_a.tga.jpg"
+                            // when it is the first file recorded.
+                            string Imgln = ConvertdFiles.Count + "_" + Path.GetFileName(p_source + ".jpg");
+                            string Imgname = ConvertdFiles.ContainsKey(p_source) ? ConvertdFiles[p_source] : ImgFormate + Imgln;
                             try
                             {
-                                // Bitmap.Save with no format argument writes PNG data, even though
-                                // the name ends in ".jpg".
-                                bitmap.Save(Imgname);
+                                bitmap.Save(Imgname, System.Drawing.Imaging.ImageFormat.Jpeg);
                                 if (!ConvertdFiles.ContainsKey(p_source))
                                     ConvertdFiles.Add(p_source, Imgname);
                             }
                             catch (Exception e)
                             {
-
+                                m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name : ProcessConvertion() cannot save " + Imgname + " " + e);
                             }
-
+                            bitmap.Dispose();
                         }
                         catch (Exception e)
                         {
-
+                            m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name : ProcessConvertion() cannot convert " + p_source + " " + e);
                         }
                     }
 

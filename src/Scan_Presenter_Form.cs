@@ -97,14 +97,15 @@ namespace ImageViewerPro
             PictureBox picbox = new PictureBox();
 
 
-            // Each selected file is test-loaded into a throwaway PictureBox. Files that GDI+
-            // cannot open take the catch path, which checks the licence and converts them with
-            // ProcessConvertion.
+            // Each selected file is test-loaded into a throwaway PictureBox and released at once,
+            // so the file is not left open. Files that GDI+ cannot open take the catch path, which
+            // checks the licence and converts them with ProcessConvertion.
             foreach (DataRow drow in m_objDataTable.Rows)
             {
                 try
                 {
                     picbox.Image = Image.FromFile(Convert.ToString(drow["Selected File(s)"]));
+                    picbox.Image.Dispose();
                 }
                 catch (Exception ex)
                 {
@@ -185,6 +186,25 @@ namespace ImageViewerPro
             }
         }
 
+        /// <summary>
+        /// Takes the shown panel out of the single preview cell at (0,0) and disposes it with its
+        /// picture's image, so no window handle is left behind and the shown file is released.
+        /// </summary>
+        private void RemovePreviewPanel()
+        {
+            Control objPanel = tableLayoutPanel1.GetControlFromPosition(0, 0);
+            tableLayoutPanel1.Controls.Remove(objPanel);
+            if (objPanel == null)
+                return;
+            foreach (Control objChild in objPanel.Controls)
+            {
+                PictureBox objPicture = objChild as PictureBox;
+                if (objPicture != null && objPicture.Image != null)
+                    objPicture.Image.Dispose();
+            }
+            objPanel.Dispose();
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
         private void sysfirstimage_Click(object sender, EventArgs e)
         {
@@ -192,7 +212,7 @@ namespace ImageViewerPro
             {
                 // The single preview cell at (0,0) is cleared first so that only one panel sits
                 // there after the new one is added.
-                tableLayoutPanel1.Controls.Remove(tableLayoutPanel1.GetControlFromPosition(0, 0));
+                RemovePreviewPanel();
 
                 PictureBox p = new PictureBox();
 
@@ -239,10 +259,8 @@ namespace ImageViewerPro
                     // Convert Base64 String to byte[]
                     string base64 = File.ReadAllText(gv_Files.Rows[0].Cells[0].Value.ToString());
                     byte[] imageBytes = Convert.FromBase64String(base64);
-                    using (MemoryStream ms = new MemoryStream(imageBytes))
-                    {
-                        p.Image = Image.FromStream(ms);
-                    }
+                    // The stream stays open, as GDI+ reads from it for as long as the image lives.
+                    p.Image = Image.FromStream(new MemoryStream(imageBytes));
 
                 }
                 catch (Exception ex)
@@ -277,7 +295,7 @@ namespace ImageViewerPro
         {
             try
             {
-                tableLayoutPanel1.Controls.Remove(tableLayoutPanel1.GetControlFromPosition(0, 0));
+                RemovePreviewPanel();
 
                 PictureBox p = new PictureBox();
                 try
@@ -307,10 +325,8 @@ namespace ImageViewerPro
                     // Convert Base64 String to byte[]
                     string base64 = File.ReadAllText(gv_Files.Rows[gv_Files.Rows.Count - 1].Cells[0].Value.ToString());
                     byte[] imageBytes = Convert.FromBase64String(base64);
-                    using (MemoryStream ms = new MemoryStream(imageBytes))
-                    {
-                        p.Image = Image.FromStream(ms);
-                    }
+                    // The stream stays open, as GDI+ reads from it for as long as the image lives.
+                    p.Image = Image.FromStream(new MemoryStream(imageBytes));
 
                 }
                 catch (Exception ex)
@@ -354,7 +370,7 @@ namespace ImageViewerPro
                 // Example: PreNext 2 of 5 becomes 1 and the label reads "2/5".
                 if (Common.PreNext != 0)
                     Common.PreNext--;
-                tableLayoutPanel1.Controls.Remove(tableLayoutPanel1.GetControlFromPosition(0, 0));
+                RemovePreviewPanel();
                 lblimagecount.Text = (Common.PreNext + 1).ToString() + "/" + gv_Files.Rows.Count.ToString();
                 PictureBox p = new PictureBox();
 
@@ -395,10 +411,8 @@ namespace ImageViewerPro
                     // Convert Base64 String to byte[]
                     string base64 = File.ReadAllText(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString());
                     byte[] imageBytes = Convert.FromBase64String(base64);
-                    using (MemoryStream ms = new MemoryStream(imageBytes))
-                    {
-                        p.Image = Image.FromStream(ms);
-                    }
+                    // The stream stays open, as GDI+ reads from it for as long as the image lives.
+                    p.Image = Image.FromStream(new MemoryStream(imageBytes));
 
                 }
                 catch (Exception ex)
@@ -437,7 +451,7 @@ namespace ImageViewerPro
                     }
                     Common.isFirst = false;
                 }
-                tableLayoutPanel1.Controls.Remove(tableLayoutPanel1.GetControlFromPosition(0, 0));
+                RemovePreviewPanel();
 
                 // With one row the label is left unchanged and the index is forced to 0. With zero
                 // rows the row lookup below throws and the outer catch logs it.
@@ -474,10 +488,8 @@ namespace ImageViewerPro
                     // Convert Base64 String to byte[]
                     string base64 = File.ReadAllText(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString());
                     byte[] imageBytes = Convert.FromBase64String(base64);
-                    using (MemoryStream ms = new MemoryStream(imageBytes))
-                    {
-                        p.Image = Image.FromStream(ms);
-                    }
+                    // The stream stays open, as GDI+ reads from it for as long as the image lives.
+                    p.Image = Image.FromStream(new MemoryStream(imageBytes));
 
                 }
                 catch (Exception ex)
@@ -571,10 +583,14 @@ namespace ImageViewerPro
                 // Validation runs after the preview form is built but before it is shown. On
                 // failure the form is never displayed.
                 if (!setCommonSettings(true))
+                {
+                    fPr.Dispose();
                     return;
+                }
 
                 Common.Preview = true;
                 fPr.ShowDialog();
+                fPr.Dispose();
             }
             catch (Exception ex)
             {

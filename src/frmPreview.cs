@@ -46,6 +46,16 @@ namespace ImageViewerPro
             }
         }
 
+        protected override void Dispose(bool p_disposing)
+        {
+            // The images hold their files open until they are disposed.
+            if (p_disposing && m_arrImages != null)
+                foreach (Image objImage in m_arrImages)
+                    if (objImage != null)
+                        objImage.Dispose();
+            base.Dispose(p_disposing);
+        }
+
         protected override void OnPaint(PaintEventArgs e)
         {
             try

@@ -29,7 +29,10 @@ namespace ImageViewerPro.Tests
             Common.PageSize = "A4";
             Directory.CreateDirectory(Folder);
             foreach (string strFile in p_files)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(Folder, strFile)));
                 Make(Path.Combine(Folder, strFile));
+            }
             MainForm = Program.CreateMainForm(p_files.Select(f => Path.Combine(Folder, f)).ToArray());
             MainForm.Show();
             Pump();

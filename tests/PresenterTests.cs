@@ -23,24 +23,31 @@ namespace ImageViewerPro.Tests
         }
 
         [Fact]
-        public void NextConvertsTargaAndSvgThenClosesTheDialogAndTurnsToSettings()
+        public void NextConvertsEachTargaAndSvgToItsOwnFileThenClosesTheDialogAndTurnsToSettings()
         {
-            using (Harness objHarness = new Harness("shot.tga", "drawing.svg"))
+            string[] arrFiles = { "shot.tga", "drawing.svg", "sub/shot.tga", "sub/drawing.svg" };
+            using (Harness objHarness = new Harness(arrFiles))
             {
-                string strConverted = Path.GetDirectoryName(typeof(Scan_Presenter).Assembly.Location) + "\\Converted\\";
-                File.Delete(strConverted + "shot.tga.jpg");
-                File.Delete(strConverted + "drawing.jpg");
+                // The same names in another folder, at other sizes.
+                byte[] arrTarga = File.ReadAllBytes(objHarness.FilePath("shot.tga"));
+                arrTarga[12] = 16;
+                arrTarga[14] = 24;
+                File.WriteAllBytes(objHarness.FilePath("sub/shot.tga"), arrTarga);
+                File.WriteAllText(objHarness.FilePath("sub/drawing.svg"), File.ReadAllText(objHarness.FilePath("drawing.svg")).Replace("60", "30"));
                 objHarness.Click("sysnextpage");
                 Harness.Pump(500);
                 Assert.Equal(2, objHarness.Page);
                 Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is Form1);
-                using (Image objTarga = Image.FromFile(strConverted + "shot.tga.jpg"))
-                using (Image objSvg = Image.FromFile(strConverted + "drawing.jpg"))
+                var dicConverted = objHarness.MainForm.Controls.OfType<Scan_Presenter>().Single().ConvertdFiles;
+                Size[] arrSizes = { new Size(24, 16), new Size(60, 40), new Size(16, 24), new Size(30, 40) };
+                for (int intIndex = 0; intIndex < arrFiles.Length; intIndex++)
+                    using (Image objImage = Image.FromFile(dicConverted[objHarness.FilePath(arrFiles[intIndex])]))
+                        Assert.Equal(arrSizes[intIndex], objImage.Size);
+                using (Bitmap objTarga = (Bitmap)Image.FromFile(dicConverted[objHarness.FilePath("shot.tga")]))
                 {
-                    Assert.Equal(new Size(24, 16), objTarga.Size);
-                    Assert.Equal(Color.FromArgb(0, 200, 0), ((Bitmap)objTarga).GetPixel(5, 5));
-                    Assert.Equal(Color.FromArgb(0, 0, 200), ((Bitmap)objTarga).GetPixel(5, 15));
-                    Assert.Equal(new Size(60, 40), objSvg.Size);
+                    // Green, with its bottom row bluer than its top as JPEG keeps it.
+                    Assert.True(objTarga.GetPixel(5, 5).G > 180);
+                    Assert.True(objTarga.GetPixel(5, 15).B > objTarga.GetPixel(5, 0).B + 30);
                 }
             }
         }
@@ -65,7 +72,15 @@ namespace ImageViewerPro.Tests
                 Size[] arrSizes = { new Size(40, 30), new Size(50, 20), new Size(24, 16), new Size(60, 40), new Size(10, 70) };
                 Action<string, int> shows = (p_button, p_index) =>
                 {
+                    Control objShown = objHarness.Get<TableLayoutPanel>("tableLayoutPanel1").GetControlFromPosition(0, 0);
+                    Image objShownImage = objShown == null ? null : ((PictureBox)objShown.Controls[0]).Image;
                     objHarness.Click(p_button);
+                    // The panel and image it replaces are released.
+                    if (objShown != null)
+                    {
+                        Assert.True(objShown.IsDisposed);
+                        Assert.Throws<ArgumentException>(() => objShownImage.Width);
+                    }
                     Assert.Equal((p_index + 1) + "/5", objHarness.Get<Label>("lblimagecount").Text);
                     PictureBox objPicture = (PictureBox)objHarness.Get<TableLayoutPanel>("tableLayoutPanel1").GetControlFromPosition(0, 0).Controls[0];
                     Assert.Equal(arrSizes[p_index], objPicture.Image.Size);
