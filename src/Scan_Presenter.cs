@@ -247,11 +247,9 @@ namespace ImageViewerPro
                         {
                             // Targa fallback for files Aspose.Imaging could not load or save.
                             Bitmap bitmap = TargaImage.LoadTargaImage(p_source);
-                            string ImgFormate = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\Converted\\";
-                            // Named as the main path names it, so "a.tga" becomes "0_a.tga.jpg"
-                            // when it is the first file recorded.
-                            string Imgln = ConvertdFiles.Count + "_" + Path.GetFileName(p_source + ".jpg");
-                            string Imgname = ConvertdFiles.ContainsKey(p_source) ? ConvertdFiles[p_source] : ImgFormate + Imgln;
+                            // Saved under the name the main path chose, so "a.tga" becomes
+                            // "0_a.tga.jpg" when it is the first file recorded.
+                            string Imgname = DocumentPath;
                             try
                             {
                                 bitmap.Save(Imgname, System.Drawing.Imaging.ImageFormat.Jpeg);
