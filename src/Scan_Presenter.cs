@@ -22,8 +22,8 @@ namespace ImageViewerPro
     {
         private static readonly ILog m_objLogFile = LogManager.GetLogger(typeof(Scan_Presenter));
         private string m_strclassName = "Scan_Presenter";
-        // Source path to the JPEG that ProcessConvertion made of it.
-        internal Dictionary<string, string> ConvertdFiles = new Dictionary<string, string>();
+        // Source path to the JPEG that ProcessConversion made of it.
+        internal Dictionary<string, string> ConvertedFiles = new Dictionary<string, string>();
         private DataRow Row;
         private Form1 form1;
         internal DataTable m_objDataTable = new DataTable();
@@ -81,7 +81,7 @@ namespace ImageViewerPro
 
         /// <summary>
         /// Reads a listed file's image as the View page does: its text decoded from Base64, else
-        /// the file itself, else the JPEG that ProcessConvertion made of it. Null when none reads.
+        /// the file itself, else the JPEG that ProcessConversion made of it. Null when none reads.
         /// </summary>
         private System.Drawing.Image LoadImage(string p_file)
         {
@@ -99,10 +99,10 @@ namespace ImageViewerPro
             catch (Exception)
             {
             }
-            if (!ConvertdFiles.ContainsKey(p_file))
-                ProcessConvertion(p_file);
+            if (!ConvertedFiles.ContainsKey(p_file))
+                ProcessConversion(p_file);
             string strConverted;
-            if (ConvertdFiles.TryGetValue(p_file, out strConverted))
+            if (ConvertedFiles.TryGetValue(p_file, out strConverted))
                 return System.Drawing.Image.FromFile(strConverted);
             return null;
         }
@@ -181,9 +181,9 @@ namespace ImageViewerPro
         /// <summary>
         /// Loads the file with Aspose.Imaging and saves it as JPEG in a "Converted" folder next to
         /// the executing assembly; if the load or save throws, the file is treated as Targa
-        /// instead. Only the first successful result per source path is recorded in ConvertdFiles.
+        /// instead. Only the first successful result per source path is recorded in ConvertedFiles.
         /// </summary>
-        private void ProcessConvertion(String p_source)
+        private void ProcessConversion(String p_source)
         {            
             var sourceFileName = p_source;
 
@@ -212,7 +212,7 @@ namespace ImageViewerPro
                     // A source converted before keeps its file. A new one is named by the count of
                     // recorded files and its file name with the extension, so sources of one name
                     // with other extensions or from other folders never share a file.
-                    DocumentPath = ConvertdFiles.ContainsKey(p_source) ? ConvertdFiles[p_source] : DocumentPath + "\\" + ConvertdFiles.Count + "_" + Path.GetFileName(sourceFileName) + ".jpg";
+                    DocumentPath = ConvertedFiles.ContainsKey(p_source) ? ConvertedFiles[p_source] : DocumentPath + "\\" + ConvertedFiles.Count + "_" + Path.GetFileName(sourceFileName) + ".jpg";
                     try
                     {
                         using (var image = Aspose.Imaging.Image.Load(DocumentPathConvertd))
@@ -237,8 +237,8 @@ namespace ImageViewerPro
                             // The first recorded result for a source path is kept; a later
                             // conversion of the same path still writes the file but leaves the
                             // entry unchanged.
-                            if (!ConvertdFiles.ContainsKey(p_source))
-                                ConvertdFiles.Add(p_source, DocumentPath);
+                            if (!ConvertedFiles.ContainsKey(p_source))
+                                ConvertedFiles.Add(p_source, DocumentPath);
                         }
                     }
                     catch (Exception ex)
@@ -253,18 +253,18 @@ namespace ImageViewerPro
                             try
                             {
                                 bitmap.Save(Imgname, System.Drawing.Imaging.ImageFormat.Jpeg);
-                                if (!ConvertdFiles.ContainsKey(p_source))
-                                    ConvertdFiles.Add(p_source, Imgname);
+                                if (!ConvertedFiles.ContainsKey(p_source))
+                                    ConvertedFiles.Add(p_source, Imgname);
                             }
                             catch (Exception e)
                             {
-                                m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name : ProcessConvertion() cannot save " + Imgname + " " + e);
+                                m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name : ProcessConversion() cannot save " + Imgname + " " + e);
                             }
                             bitmap.Dispose();
                         }
                         catch (Exception e)
                         {
-                            m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name : ProcessConvertion() cannot convert " + p_source + " " + e);
+                            m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name : ProcessConversion() cannot convert " + p_source + " " + e);
                         }
                     }
 
@@ -316,7 +316,7 @@ namespace ImageViewerPro
         {
             // Runs on the worker thread while reading the current row's "Selected File(s)" value
             // as the source path.
-            ProcessConvertion(Convert.ToString(Row["Selected File(s)"]));           
+            ProcessConversion(Convert.ToString(Row["Selected File(s)"]));           
         }
 
         private void backgroundWorker3_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)

@@ -23,7 +23,7 @@ namespace ImageViewerPro
         [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
         private bool setCommonSettings(bool p_isPreview = false)
         {
-            bool isSucessfull = false;
+            bool isSuccessful = false;
             try
             {
                 Common.ConversionType = cmbconversiontype.Text;
@@ -73,14 +73,14 @@ namespace ImageViewerPro
                 Common.RightMargin = numeric_rightmargin.Value;
                 Common.BottomMargin = numeric_bottommargin.Value;
 
-                isSucessfull = true;
+                isSuccessful = true;
             }
             catch (Exception ex)
             {
                 m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name : setCommonSettings()" + ex);
-                isSucessfull = false;
+                isSuccessful = false;
             }
-            return isSucessfull;
+            return isSuccessful;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
@@ -99,7 +99,7 @@ namespace ImageViewerPro
 
             // Each selected file is test-loaded into a throwaway PictureBox and released at once,
             // so the file is not left open. Files that GDI+ cannot open take the catch path, which
-            // checks the licence and converts them with ProcessConvertion.
+            // checks the licence and converts them with ProcessConversion.
             foreach (DataRow drow in m_objDataTable.Rows)
             {
                 try
@@ -121,7 +121,7 @@ namespace ImageViewerPro
                             FileProtectionAsposePDF obj = new FileProtectionAsposePDF();
                             flag = obj.IsValidAsposeLicense(m_licPath);
                         }
-                        ProcessConvertion(Convert.ToString(drow["Selected File(s)"]));        
+                        ProcessConversion(Convert.ToString(drow["Selected File(s)"]));        
                     }
                 }
             }
@@ -219,18 +219,18 @@ namespace ImageViewerPro
                 try
                 {
                     // Plain image files load directly. Other files fall back to the converted
-                    // image path cached in ConvertdFiles, and are converted first when no cache
+                    // image path cached in ConvertedFiles, and are converted first when no cache
                     // entry exists yet.
                     p.Image = Image.FromFile(gv_Files.Rows[0].Cells[0].Value.ToString());
                 }
                 catch (Exception ex)
                 {
-                    if (ConvertdFiles.ContainsKey(gv_Files.Rows[0].Cells[0].Value.ToString()))
+                    if (ConvertedFiles.ContainsKey(gv_Files.Rows[0].Cells[0].Value.ToString()))
                     {
                         string convertedvalue = null;
-                        if (ConvertdFiles.ContainsKey(gv_Files.Rows[0].Cells[0].Value.ToString()))
+                        if (ConvertedFiles.ContainsKey(gv_Files.Rows[0].Cells[0].Value.ToString()))
                         {
-                            var get_Val = ConvertdFiles.TryGetValue(gv_Files.Rows[0].Cells[0].Value.ToString(), out convertedvalue);
+                            var get_Val = ConvertedFiles.TryGetValue(gv_Files.Rows[0].Cells[0].Value.ToString(), out convertedvalue);
                             if (get_Val)
                             {
                                 p.Image = Image.FromFile(convertedvalue);
@@ -239,11 +239,11 @@ namespace ImageViewerPro
                     }
                     else
                     {
-                        ProcessConvertion(gv_Files.Rows[0].Cells[0].Value.ToString());
+                        ProcessConversion(gv_Files.Rows[0].Cells[0].Value.ToString());
                         string convertedvalue = null;
-                        if (ConvertdFiles.ContainsKey(gv_Files.Rows[0].Cells[0].Value.ToString()))
+                        if (ConvertedFiles.ContainsKey(gv_Files.Rows[0].Cells[0].Value.ToString()))
                         {
-                            var get_Val = ConvertdFiles.TryGetValue(gv_Files.Rows[0].Cells[0].Value.ToString(), out convertedvalue);
+                            var get_Val = ConvertedFiles.TryGetValue(gv_Files.Rows[0].Cells[0].Value.ToString(), out convertedvalue);
                             if (get_Val)
                             {
                                 p.Image = Image.FromFile(convertedvalue);
@@ -305,14 +305,14 @@ namespace ImageViewerPro
                 catch (Exception ex)
                 {
                     // Unlike the first/previous handlers, this path converts before looking in the
-                    // cache, so a file already in ConvertdFiles is processed again.
-                    ProcessConvertion(gv_Files.Rows[gv_Files.Rows.Count - 1].Cells[0].Value.ToString());
-                    if (ConvertdFiles.ContainsKey(gv_Files.Rows[gv_Files.Rows.Count - 1].Cells[0].Value.ToString()))
+                    // cache, so a file already in ConvertedFiles is processed again.
+                    ProcessConversion(gv_Files.Rows[gv_Files.Rows.Count - 1].Cells[0].Value.ToString());
+                    if (ConvertedFiles.ContainsKey(gv_Files.Rows[gv_Files.Rows.Count - 1].Cells[0].Value.ToString()))
                     {
                         string convertedvalue = null;
-                        if (ConvertdFiles.ContainsKey(gv_Files.Rows[gv_Files.Rows.Count - 1].Cells[0].Value.ToString()))
+                        if (ConvertedFiles.ContainsKey(gv_Files.Rows[gv_Files.Rows.Count - 1].Cells[0].Value.ToString()))
                         {
-                            var get_Val = ConvertdFiles.TryGetValue(gv_Files.Rows[gv_Files.Rows.Count - 1].Cells[0].Value.ToString(), out convertedvalue);
+                            var get_Val = ConvertedFiles.TryGetValue(gv_Files.Rows[gv_Files.Rows.Count - 1].Cells[0].Value.ToString(), out convertedvalue);
                             if (get_Val)
                             {
                                 p.Image = Image.FromFile(convertedvalue);
@@ -380,12 +380,12 @@ namespace ImageViewerPro
                 }
                 catch (Exception ex)
                 {
-                    if (ConvertdFiles.ContainsKey(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString()))
+                    if (ConvertedFiles.ContainsKey(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString()))
                     {
                         string convertedvalue = null;
-                        if (ConvertdFiles.ContainsKey(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString()))
+                        if (ConvertedFiles.ContainsKey(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString()))
                         {
-                            var get_Val = ConvertdFiles.TryGetValue(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString(), out convertedvalue);
+                            var get_Val = ConvertedFiles.TryGetValue(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString(), out convertedvalue);
                             if (get_Val)
                             {
                                 p.Image = Image.FromFile(convertedvalue);
@@ -394,11 +394,11 @@ namespace ImageViewerPro
                     }
                     else
                     {
-                        ProcessConvertion(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString());
+                        ProcessConversion(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString());
                         string convertedvalue = null;
-                        if (ConvertdFiles.ContainsKey(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString()))
+                        if (ConvertedFiles.ContainsKey(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString()))
                         {
-                            var get_Val = ConvertdFiles.TryGetValue(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString(), out convertedvalue);
+                            var get_Val = ConvertedFiles.TryGetValue(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString(), out convertedvalue);
                             if (get_Val)
                             {
                                 p.Image = Image.FromFile(convertedvalue);
@@ -469,13 +469,13 @@ namespace ImageViewerPro
                 {
                     // A file that cannot be opened as an image is converted first, then its cached
                     // converted path is loaded.
-                    ProcessConvertion(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString());
-                    if (ConvertdFiles.ContainsKey(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString()))
+                    ProcessConversion(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString());
+                    if (ConvertedFiles.ContainsKey(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString()))
                     {
                         string convertedvalue = null;
-                        if (ConvertdFiles.ContainsKey(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString()))
+                        if (ConvertedFiles.ContainsKey(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString()))
                         {
-                            var get_Val = ConvertdFiles.TryGetValue(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString(), out convertedvalue);
+                            var get_Val = ConvertedFiles.TryGetValue(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString(), out convertedvalue);
                             if (get_Val)
                             {
                                 p.Image = Image.FromFile(convertedvalue);

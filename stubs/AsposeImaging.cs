@@ -1,5 +1,5 @@
 // Stand-in for Aspose.Imaging, a paid imaging library not to be had here: only the members that
-// Scan_Presenter.ProcessConvertion and the licence check call. SVG files are read with the Svg
+// Scan_Presenter.ProcessConversion and the licence check call. SVG files are read with the Svg
 // package; any other file throws NotSupportedException, as no served package reads CorelDRAW.
 using System;
 using System.Drawing.Imaging;
