@@ -9,7 +9,7 @@ namespace ImageViewerPro
         private void InitializeComponent()
         {
             this.components = new Container();
-            this.tabControl_split_merge = new TabControl();
+            this.tabControl_pages = new TabControl();
             this.tabFiles = new TabPage();
             this.tabView = new TabPage();
             this.tabSettings = new TabPage();
@@ -30,13 +30,13 @@ namespace ImageViewerPro
             this.lblcount = new Label();
             this.numericCount = new NumericUpDown();
             this.groupBox1 = new GroupBox();
-            this.cmbaddencryption = new CheckBox();
+            this.chkaddencryption = new CheckBox();
             this.txtUserPassword = new TextBox();
             this.chkpermissions = new CheckBox();
             this.txtPermissionPass = new TextBox();
             this.groupBox2 = new GroupBox();
             this.lblpagesize = new Label();
-            this.chk_pagesize = new ComboBox();
+            this.cmb_pagesize = new ComboBox();
             this.rdo_portrait = new RadioButton();
             this.rdo_landscape = new RadioButton();
             this.lbltopmargin = new Label();
@@ -61,12 +61,12 @@ namespace ImageViewerPro
             ((ISupportInitialize)(this.numeric_rightmargin)).BeginInit();
             ((ISupportInitialize)(this.numeric_bottommargin)).BeginInit();
             this.SuspendLayout();
-            this.tabControl_split_merge.Controls.Add(this.tabFiles);
-            this.tabControl_split_merge.Controls.Add(this.tabView);
-            this.tabControl_split_merge.Controls.Add(this.tabSettings);
-            this.tabControl_split_merge.Controls.Add(this.tabOutput);
-            this.tabControl_split_merge.Dock = DockStyle.Fill;
-            this.tabControl_split_merge.Name = "tabControl_split_merge";
+            this.tabControl_pages.Controls.Add(this.tabFiles);
+            this.tabControl_pages.Controls.Add(this.tabView);
+            this.tabControl_pages.Controls.Add(this.tabSettings);
+            this.tabControl_pages.Controls.Add(this.tabOutput);
+            this.tabControl_pages.Dock = DockStyle.Fill;
+            this.tabControl_pages.Name = "tabControl_pages";
             this.tabFiles.Controls.Add(this.gv_Files);
             this.tabFiles.Controls.Add(this.sysnextpage);
             this.tabFiles.Name = "tabFiles";
@@ -163,7 +163,7 @@ namespace ImageViewerPro
             this.numericCount.Name = "numericCount";
             this.numericCount.Size = new Size(60, 20);
             this.numericCount.Value = new decimal(new int[] { 1, 0, 0, 0 });
-            this.groupBox1.Controls.Add(this.cmbaddencryption);
+            this.groupBox1.Controls.Add(this.chkaddencryption);
             this.groupBox1.Controls.Add(this.txtUserPassword);
             this.groupBox1.Controls.Add(this.chkpermissions);
             this.groupBox1.Controls.Add(this.txtPermissionPass);
@@ -171,11 +171,11 @@ namespace ImageViewerPro
             this.groupBox1.Name = "groupBox1";
             this.groupBox1.Size = new Size(460, 100);
             this.groupBox1.Text = "Protection";
-            this.cmbaddencryption.Location = new Point(15, 25);
-            this.cmbaddencryption.Name = "cmbaddencryption";
-            this.cmbaddencryption.Size = new Size(170, 24);
-            this.cmbaddencryption.Text = "Add Encryption";
-            this.cmbaddencryption.CheckedChanged += new System.EventHandler(this.cmbaddencryption_CheckedChanged);
+            this.chkaddencryption.Location = new Point(15, 25);
+            this.chkaddencryption.Name = "chkaddencryption";
+            this.chkaddencryption.Size = new Size(170, 24);
+            this.chkaddencryption.Text = "Add Encryption";
+            this.chkaddencryption.CheckedChanged += new System.EventHandler(this.chkaddencryption_CheckedChanged);
             this.txtUserPassword.Enabled = false;
             this.txtUserPassword.ForeColor = Color.Gray;
             this.txtUserPassword.Location = new Point(200, 25);
@@ -194,7 +194,7 @@ namespace ImageViewerPro
             this.txtPermissionPass.Size = new Size(240, 20);
             this.txtPermissionPass.Text = "Enter Password Here";
             this.groupBox2.Controls.Add(this.lblpagesize);
-            this.groupBox2.Controls.Add(this.chk_pagesize);
+            this.groupBox2.Controls.Add(this.cmb_pagesize);
             this.groupBox2.Controls.Add(this.rdo_portrait);
             this.groupBox2.Controls.Add(this.rdo_landscape);
             this.groupBox2.Controls.Add(this.lbltopmargin);
@@ -211,13 +211,13 @@ namespace ImageViewerPro
             this.lblpagesize.Location = new Point(15, 28);
             this.lblpagesize.Size = new Size(110, 20);
             this.lblpagesize.Text = "Page Size";
-            this.chk_pagesize.Items.AddRange(new object[] { "A3", "A4", "A5", "Letter", "Legal" });
-            this.chk_pagesize.Location = new Point(130, 25);
-            this.chk_pagesize.Name = "chk_pagesize";
-            this.chk_pagesize.Size = new Size(120, 21);
-            this.chk_pagesize.SelectedIndexChanged += new System.EventHandler(this.chk_pagesize_SelectedIndexChanged);
-            this.chk_pagesize.KeyDown += new KeyEventHandler(this.chk_pagesize_KeyDown);
-            this.chk_pagesize.KeyPress += new KeyPressEventHandler(this.chk_pagesize_KeyPress);
+            this.cmb_pagesize.Items.AddRange(new object[] { "A3", "A4", "A5", "Letter", "Legal" });
+            this.cmb_pagesize.Location = new Point(130, 25);
+            this.cmb_pagesize.Name = "cmb_pagesize";
+            this.cmb_pagesize.Size = new Size(120, 21);
+            this.cmb_pagesize.SelectedIndexChanged += new System.EventHandler(this.cmb_pagesize_SelectedIndexChanged);
+            this.cmb_pagesize.KeyDown += new KeyEventHandler(this.cmb_pagesize_KeyDown);
+            this.cmb_pagesize.KeyPress += new KeyPressEventHandler(this.cmb_pagesize_KeyPress);
             this.rdo_portrait.Location = new Point(15, 58);
             this.rdo_portrait.Name = "rdo_portrait";
             this.rdo_portrait.Size = new Size(100, 24);
@@ -293,7 +293,7 @@ namespace ImageViewerPro
             this.backgroundWorker3.DoWork += new DoWorkEventHandler(this.backgroundWorker3_DoWork);
             this.backgroundWorker3.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.backgroundWorker3_RunWorkerCompleted);
             this.backgroundWorker4.DoWork += new DoWorkEventHandler(this.backgroundWorker4_DoWork);
-            this.Controls.Add(this.tabControl_split_merge);
+            this.Controls.Add(this.tabControl_pages);
             this.Name = "Scan_Presenter";
             this.Size = new Size(980, 560);
             ((ISupportInitialize)(this.gv_Files)).EndInit();
@@ -305,7 +305,7 @@ namespace ImageViewerPro
             this.ResumeLayout(false);
         }
 
-        private TabControl tabControl_split_merge;
+        private TabControl tabControl_pages;
         private TabPage tabFiles;
         private TabPage tabView;
         private TabPage tabSettings;
@@ -326,13 +326,13 @@ namespace ImageViewerPro
         private Label lblcount;
         private NumericUpDown numericCount;
         private GroupBox groupBox1;
-        private CheckBox cmbaddencryption;
+        private CheckBox chkaddencryption;
         private TextBox txtUserPassword;
         private CheckBox chkpermissions;
         private TextBox txtPermissionPass;
         private GroupBox groupBox2;
         private Label lblpagesize;
-        private ComboBox chk_pagesize;
+        private ComboBox cmb_pagesize;
         private RadioButton rdo_portrait;
         private RadioButton rdo_landscape;
         private Label lbltopmargin;

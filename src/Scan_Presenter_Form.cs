@@ -55,7 +55,7 @@ namespace ImageViewerPro
 
                 //Protection
 
-                if (cmbaddencryption.Checked)
+                if (chkaddencryption.Checked)
                 {
                     if (string.IsNullOrEmpty(txtUserPassword.Text) || txtUserPassword.Text.Equals("Enter Password Here"))
                     {
@@ -142,7 +142,7 @@ namespace ImageViewerPro
                 // isAddNext is true only while the tab switch runs, so code reacting to the switch
                 // can tell it came from this button.
                 Common.isAddNext = true;
-                tabControl_split_merge.SelectedIndex = 2;
+                tabControl_pages.SelectedIndex = 2;
                 Common.isAddNext = false;
             }
             catch (Exception ex)
@@ -161,7 +161,7 @@ namespace ImageViewerPro
             {
                 Common.isAddNext = true;
 
-                tabControl_split_merge.SelectedIndex = 0;
+                tabControl_pages.SelectedIndex = 0;
                 Common.isAddNext = false;
             }
             catch (Exception ex)
@@ -177,7 +177,7 @@ namespace ImageViewerPro
             {
                 Common.isAddNext = true;
 
-                tabControl_split_merge.SelectedIndex = 1;
+                tabControl_pages.SelectedIndex = 1;
                 Common.isAddNext = false;
             }
             catch (Exception ex)
@@ -513,11 +513,11 @@ namespace ImageViewerPro
         }
 
         [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
-        private void cmbaddencryption_CheckedChanged(object sender, EventArgs e)
+        private void chkaddencryption_CheckedChanged(object sender, EventArgs e)
         {
             try
             {
-                if (cmbaddencryption.Checked)
+                if (chkaddencryption.Checked)
                 {
                     Common.isUserPassword = true;
 
@@ -556,7 +556,7 @@ namespace ImageViewerPro
                     return;
                 Common.Preview = false;
                 // Tab 3 follows the settings tab. sysback goes to 0 and btnback goes to 1.
-                tabControl_split_merge.SelectedIndex = 3;
+                tabControl_pages.SelectedIndex = 3;
                 unlockPDF();
 
             }
@@ -599,7 +599,7 @@ namespace ImageViewerPro
         }
 
         [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
-        private void chk_pagesize_KeyDown(object sender, KeyEventArgs e)
+        private void cmb_pagesize_KeyDown(object sender, KeyEventArgs e)
         {
             // Delete is swallowed and every typed key is rejected in the handler below. The page
             // size can therefore change only by picking a list item.
@@ -608,23 +608,23 @@ namespace ImageViewerPro
         }
 
         [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
-        private void chk_pagesize_KeyPress(object sender, KeyPressEventArgs e)
+        private void cmb_pagesize_KeyPress(object sender, KeyPressEventArgs e)
         {
             e.Handled = true;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
-        private void chk_pagesize_SelectedIndexChanged(object sender, EventArgs e)
+        private void cmb_pagesize_SelectedIndexChanged(object sender, EventArgs e)
         {
             try
             {
                 // If nothing is selected, SelectedItem is null. The exception is caught and
                 // logged, and the earlier PageSize is kept.
-                Common.PageSize = chk_pagesize.SelectedItem.ToString();
+                Common.PageSize = cmb_pagesize.SelectedItem.ToString();
             }
             catch (Exception ex)
             {
-                m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name : chk_pagesize_SelectedIndexChanged()" + ex);
+                m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name : cmb_pagesize_SelectedIndexChanged()" + ex);
             }
         }
 
@@ -669,20 +669,20 @@ namespace ImageViewerPro
                 
                     groupBox1.Enabled = true;
 
-                    cmbaddencryption.Enabled = true;
+                    chkaddencryption.Enabled = true;
                     chkpermissions.Enabled = true;
 
                     // Setting Checked to false raises CheckedChanged when the box was checked. For
                     // encryption, that handler clears isUserPassword and puts back the
                     // placeholder.
-                    cmbaddencryption.Checked = false;
+                    chkaddencryption.Checked = false;
                     chkpermissions.Checked = false;
 
                     groupBox2.Enabled = true;
                     groupBox2.Text = "PDF Page Layout Settings";
 
-                    chk_pagesize.Text = "A4";
-                    chk_pagesize.Enabled = true;
+                    cmb_pagesize.Text = "A4";
+                    cmb_pagesize.Enabled = true;
 
                     // PDF starts with zero margins. Word, HTML and Base64 start at 2.
                     numeric_topmargin.Value = 0;
@@ -733,10 +733,10 @@ namespace ImageViewerPro
                     // and both boxes unchecked.
                     groupBox1.Enabled = false;
 
-                    cmbaddencryption.Enabled = false;
+                    chkaddencryption.Enabled = false;
                     chkpermissions.Enabled = false;
 
-                    cmbaddencryption.Checked = false;
+                    chkaddencryption.Checked = false;
                     chkpermissions.Checked = false;
 
                     if (cmbconversiontype.Text.Equals("DOC"))
@@ -747,8 +747,8 @@ namespace ImageViewerPro
 
                     groupBox2.Enabled = true;
 
-                    chk_pagesize.Text = "A4";
-                    chk_pagesize.Enabled = true;
+                    cmb_pagesize.Text = "A4";
+                    cmb_pagesize.Enabled = true;
 
                     numeric_topmargin.Value = 2;
                     numeric_topmargin.Enabled = true;
@@ -786,10 +786,10 @@ namespace ImageViewerPro
 
                     groupBox1.Enabled = false;
 
-                    cmbaddencryption.Enabled = false;
+                    chkaddencryption.Enabled = false;
                     chkpermissions.Enabled = false;
 
-                    cmbaddencryption.Checked = false;
+                    chkaddencryption.Checked = false;
                     chkpermissions.Checked = false;
 
                     // HTML uses no page layout, so size, margins and orientation are reset and
@@ -797,8 +797,8 @@ namespace ImageViewerPro
                     groupBox2.Enabled = false;
                     groupBox2.Text = "PDF Page Layout Settings";
 
-                    chk_pagesize.Text = "A4";
-                    chk_pagesize.Enabled = false;
+                    cmb_pagesize.Text = "A4";
+                    cmb_pagesize.Enabled = false;
 
                     numeric_topmargin.Value = 2;
                     numeric_topmargin.Enabled = false;
@@ -830,14 +830,14 @@ namespace ImageViewerPro
                     numericCount.Value = 1;
                     radioindividualPDF.Checked = true;
 
-                    cmbaddencryption.Checked = false;
-                    cmbaddencryption.Enabled = false;
+                    chkaddencryption.Checked = false;
+                    chkaddencryption.Enabled = false;
 
                     chkpermissions.Checked = false;
                     chkpermissions.Enabled = false;
 
-                    chk_pagesize.Text = "A4";
-                    chk_pagesize.Enabled = false;
+                    cmb_pagesize.Text = "A4";
+                    cmb_pagesize.Enabled = false;
 
                     numeric_topmargin.Value = 2;
                     numeric_topmargin.Enabled = false;

@@ -44,9 +44,9 @@ namespace ImageViewerPro.Tests
             using (Harness objHarness = new Harness(FILES))
             {
                 objHarness.Get<ComboBox>("cmbconversiontype").SelectedItem = "PDF";
-                objHarness.Get<ComboBox>("chk_pagesize").SelectedItem = "Letter";
+                objHarness.Get<ComboBox>("cmb_pagesize").SelectedItem = "Letter";
                 objHarness.Get<RadioButton>("rdo_landscape").Checked = true;
-                objHarness.Get<CheckBox>("cmbaddencryption").Checked = true;
+                objHarness.Get<CheckBox>("chkaddencryption").Checked = true;
                 objHarness.Get<TextBox>("txtUserPassword").Text = "user";
                 objHarness.Get<CheckBox>("chkpermissions").Checked = true;
                 objHarness.Get<TextBox>("txtPermissionPass").Text = "owner";
@@ -88,7 +88,7 @@ namespace ImageViewerPro.Tests
             using (Harness objHarness = new Harness(FILES))
             {
                 objHarness.Get<ComboBox>("cmbconversiontype").SelectedItem = "DOC";
-                objHarness.Get<ComboBox>("chk_pagesize").SelectedItem = "A5";
+                objHarness.Get<ComboBox>("cmb_pagesize").SelectedItem = "A5";
                 string strRtf = File.ReadAllText(Convert(objHarness, "DOC", 2).Single());
                 Assert.StartsWith("{\\rtf1\\ansi\\paperw8400\\paperh11900\\margl1134", strRtf);
                 Assert.Equal(3, Regex.Matches(strRtf, "\\\\pngblip").Count);

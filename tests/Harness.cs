@@ -91,7 +91,7 @@ namespace ImageViewerPro.Tests
 
         public int Page
         {
-            get { return Get<TabControl>("tabControl_split_merge").SelectedIndex; }
+            get { return Get<TabControl>("tabControl_pages").SelectedIndex; }
         }
 
         /// <summary>
@@ -100,7 +100,7 @@ namespace ImageViewerPro.Tests
         public void Click(string p_button)
         {
             Button objButton = Get<Button>(p_button);
-            Get<TabControl>("tabControl_split_merge").SelectedTab = (TabPage)objButton.Parent;
+            Get<TabControl>("tabControl_pages").SelectedTab = (TabPage)objButton.Parent;
             Pump();
             objButton.PerformClick();
             Pump();

@@ -104,7 +104,7 @@ namespace ImageViewerPro.Tests
         {
             using (Harness objHarness = new Harness("pic.png"))
             {
-                objHarness.Get<TabControl>("tabControl_split_merge").SelectedIndex = 2;
+                objHarness.Get<TabControl>("tabControl_pages").SelectedIndex = 2;
                 objHarness.Get<ComboBox>("cmbconversiontype").SelectedItem = "DOC";
                 objHarness.Get<ComboBox>("cmbconversiontype").SelectedItem = p_type;
                 Assert.Equal(p_single, objHarness.Get<RadioButton>("radiosinglePDF").Enabled);
@@ -121,7 +121,7 @@ namespace ImageViewerPro.Tests
         {
             using (Harness objHarness = new Harness("pic.png"))
             {
-                foreach (string strBox in new[] { "cmbaddencryption:txtUserPassword", "chkpermissions:txtPermissionPass" })
+                foreach (string strBox in new[] { "chkaddencryption:txtUserPassword", "chkpermissions:txtPermissionPass" })
                 {
                     CheckBox chkBox = objHarness.Get<CheckBox>(strBox.Split(':')[0]);
                     TextBox txtPassword = objHarness.Get<TextBox>(strBox.Split(':')[1]);
@@ -139,7 +139,7 @@ namespace ImageViewerPro.Tests
         }
 
         [Theory]
-        [InlineData("btnconvert", "cmbaddencryption", "txtUserPassword", "")]
+        [InlineData("btnconvert", "chkaddencryption", "txtUserPassword", "")]
         [InlineData("btnconvert", "chkpermissions", "txtPermissionPass", "Enter Password Here")]
         [InlineData("btnpreview", "chkpermissions", "txtPermissionPass", "")]
         public void MissingPasswordAlertsAndStaysOnSettings(string p_button, string p_checkBox, string p_textBox, string p_text)
