@@ -25,7 +25,7 @@ namespace ImageViewerPro
         // Source path to the JPEG that ProcessConversion made of it.
         internal Dictionary<string, string> ConvertedFiles = new Dictionary<string, string>();
         private DataRow Row;
-        private Form1 form1;
+        private frmLoading m_frmLoading;
         internal DataTable m_objDataTable = new DataTable();
         private bool flag;
         private FileProtectionAsposePDF m_FileProtectionAsposePDF = new FileProtectionAsposePDF();
@@ -329,22 +329,22 @@ namespace ImageViewerPro
 
         private void backgroundWorker2_DoWork(object sender, DoWorkEventArgs e)
         {
-            form1 = new Form1();
+            m_frmLoading = new frmLoading();
             PictureBox pb1 = new PictureBox();
             pb1.Image = (System.Drawing.Image)ImageViewerPro.Properties.Resources.gears_an;
             pb1.Location = new System.Drawing.Point(this.Width / 2 - 50, this.Height / 2 - 100);
             pb1.Size = new System.Drawing.Size(73, 68);
-            form1.Controls.Add(pb1);
+            m_frmLoading.Controls.Add(pb1);
             // ShowDialog blocks this worker until the dialog closes; RunWorkerCompleted then
             // disposes it.
-            form1.ShowDialog();
+            m_frmLoading.ShowDialog();
             
         }
 
         private void backgroundWorker2_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (!form1.IsDisposed)
-                form1.Dispose();
+            if (!m_frmLoading.IsDisposed)
+                m_frmLoading.Dispose();
         }
         
         protected override void Dispose(bool disposing)

@@ -127,13 +127,13 @@ namespace ImageViewerPro
             }
             picbox.Dispose();
 
-            // Invoke is synchronous, so this returns only after form1's UI thread has run the
-            // empty delegate. It is skipped once form1 is disposed, because Invoke would throw
-            // then. The worker may not have made form1's window yet, so wait for it first.
-            while (form1 == null || !form1.IsHandleCreated)
+            // Invoke is synchronous, so this returns only after m_frmLoading's UI thread has run the
+            // empty delegate. It is skipped once m_frmLoading is disposed, because Invoke would throw
+            // then. The worker may not have made m_frmLoading's window yet, so wait for it first.
+            while (m_frmLoading == null || !m_frmLoading.IsHandleCreated)
                 System.Threading.Thread.Sleep(10);
-            if (!form1.IsDisposed)
-                form1.Invoke(new MethodInvoker(delegate() {  }));
+            if (!m_frmLoading.IsDisposed)
+                m_frmLoading.Invoke(new MethodInvoker(delegate() {  }));
             
             sysnextpage.Enabled = true;
 
@@ -150,8 +150,8 @@ namespace ImageViewerPro
                 m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name : sysnextpage_Click()" + ex);
             }
 
-            if (!form1.IsDisposed)
-                form1.Invoke(new MethodInvoker(delegate() { form1.Close(); }));
+            if (!m_frmLoading.IsDisposed)
+                m_frmLoading.Invoke(new MethodInvoker(delegate() { m_frmLoading.Close(); }));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
@@ -633,11 +633,11 @@ namespace ImageViewerPro
         {
             try
             {
-                // isOrientation true means landscape; unchecking landscape means portrait.
+                // Unchecking landscape means portrait.
                 if (rdo_landscape.Checked)
-                    Common.isOrientation = true;
+                    Common.isLandscape = true;
                 else
-                    Common.isOrientation = false;
+                    Common.isLandscape = false;
             }
             catch (Exception ex)
             {

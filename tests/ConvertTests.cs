@@ -122,7 +122,7 @@ namespace ImageViewerPro.Tests
         public void LayoutFitsEachImageInItsBandKeepingItsAspect()
         {
             Common.PageSize = "A4";
-            Common.isOrientation = false;
+            Common.isLandscape = false;
             Common.TopMargin = Common.BottomMargin = Common.LeftMargin = Common.RightMargin = 2.54m;
             // Inside 72 pt margins A4 leaves 451 x 698 pt: two bands of 349 pt.
             Func<RectangleF, string> rounded = r => string.Join(" ", new[] { r.X, r.Y, r.Width, r.Height }.Select(v => Math.Round(v, 2)));

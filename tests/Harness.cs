@@ -25,7 +25,7 @@ namespace ImageViewerPro.Tests
             // Common is static: put back what a fresh start has.
             Common.isFirst = true;
             Common.PreNext = 0;
-            Common.isUserPassword = Common.isPermissionPass = Common.isOrientation = false;
+            Common.isUserPassword = Common.isPermissionPass = Common.isLandscape = false;
             Common.PageSize = "A4";
             Directory.CreateDirectory(Folder);
             foreach (string strFile in p_files)
@@ -116,7 +116,7 @@ namespace ImageViewerPro.Tests
             Timer objTimer = new Timer { Interval = 300 };
             objTimer.Tick += (s, e) =>
             {
-                Form objDialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != MainForm && !(f is Form1));
+                Form objDialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != MainForm && !(f is frmLoading));
                 if (objDialog == null)
                     return;
                 objTimer.Stop();

@@ -37,7 +37,7 @@ namespace ImageViewerPro.Tests
                 objHarness.Click("sysnextpage");
                 Harness.Pump(500);
                 Assert.Equal(2, objHarness.Page);
-                Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is Form1);
+                Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is frmLoading);
                 var dicConverted = objHarness.MainForm.Controls.OfType<Scan_Presenter>().Single().ConvertedFiles;
                 Size[] arrSizes = { new Size(24, 16), new Size(60, 40), new Size(16, 24), new Size(30, 40) };
                 for (int intIndex = 0; intIndex < arrFiles.Length; intIndex++)
@@ -60,7 +60,7 @@ namespace ImageViewerPro.Tests
                 objHarness.Click("sysnextpage");
                 Harness.Pump(500);
                 Assert.Equal(2, objHarness.Page);
-                Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is Form1);
+                Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is frmLoading);
             }
         }
 

@@ -118,7 +118,7 @@ namespace ImageViewerPro.ClassLib
                 }
                 SizeF objSize = PageLayout.PageSize();
                 objBody.Append(new SectionProperties(
-                    new PageSize { Width = (uint)Twips(objSize.Width), Height = (uint)Twips(objSize.Height), Orient = Common.isOrientation ? PageOrientationValues.Landscape : PageOrientationValues.Portrait },
+                    new PageSize { Width = (uint)Twips(objSize.Width), Height = (uint)Twips(objSize.Height), Orient = Common.isLandscape ? PageOrientationValues.Landscape : PageOrientationValues.Portrait },
                     new PageMargin { Top = Twips(PageLayout.Points(Common.TopMargin)), Left = (uint)Twips(PageLayout.Points(Common.LeftMargin)), Right = (uint)Twips(PageLayout.Points(Common.RightMargin)), Bottom = Twips(PageLayout.Points(Common.BottomMargin)), Header = 0U, Footer = 0U, Gutter = 0U }));
                 objMain.Document = new Document(objBody);
             }
@@ -134,7 +134,7 @@ namespace ImageViewerPro.ClassLib
             StringBuilder sbRtf = new StringBuilder();
             sbRtf.AppendFormat("{{\\rtf1\\ansi\\paperw{0}\\paperh{1}\\margl{2}\\margr{3}\\margt{4}\\margb{5}{6}\n", Twips(objSize.Width), Twips(objSize.Height),
                 Twips(PageLayout.Points(Common.LeftMargin)), Twips(PageLayout.Points(Common.RightMargin)), Twips(PageLayout.Points(Common.TopMargin)), Twips(PageLayout.Points(Common.BottomMargin)),
-                Common.isOrientation ? "\\landscape" : "");
+                Common.isLandscape ? "\\landscape" : "");
             string strPageBreak = "";
             foreach (var lstPage in PageLayout.Pages(p_images))
             {

@@ -11,7 +11,7 @@ namespace ImageViewerPro.ClassLib
     public static class PageLayout
     {
         /// <summary>
-        /// Common.PageSize in points, turned when Common.isOrientation (landscape).
+        /// Common.PageSize in points, turned when Common.isLandscape.
         /// </summary>
         public static SizeF PageSize()
         {
@@ -24,7 +24,7 @@ namespace ImageViewerPro.ClassLib
                 case "Legal": objSize = new SizeF(612, 1008); break;
                 default: objSize = new SizeF(595, 842); break;
             }
-            return Common.isOrientation ? new SizeF(objSize.Height, objSize.Width) : objSize;
+            return Common.isLandscape ? new SizeF(objSize.Height, objSize.Width) : objSize;
         }
 
         public static int ImagesPerPage()

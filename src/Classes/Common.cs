@@ -26,8 +26,7 @@ namespace ImageViewerPro.Classes
         public static decimal BottomMargin;
 
         public static string PageSize = "A4";
-        // True for landscape.
-        public static bool isOrientation;
+        public static bool isLandscape;
         public static bool Preview;
         public static bool isAddNext;
 

@@ -5,9 +5,9 @@ namespace ImageViewerPro
     /// <summary>
     /// The "please wait" dialog that Scan_Presenter shows while it converts the listed files.
     /// </summary>
-    public class Form1 : Form
+    public class frmLoading : Form
     {
-        public Form1()
+        public frmLoading()
         {
             FormBorderStyle = FormBorderStyle.None;
             ShowInTaskbar = false;
