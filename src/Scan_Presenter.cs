@@ -46,7 +46,7 @@ namespace ImageViewerPro
         /// Writes every listed image in the chosen conversion type beside its source file and
         /// lists each written file on the Output page. A file that cannot be read is left out.
         /// </summary>
-        private void unlockPDF()
+        private void convertImages()
         {
             List<string> lstSources = new List<string>();
             List<System.Drawing.Image> lstImages = new List<System.Drawing.Image>();
@@ -59,7 +59,7 @@ namespace ImageViewerPro
                     System.Drawing.Image objImage = LoadImage(strSource);
                     if (objImage == null)
                     {
-                        m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name : unlockPDF() cannot read " + strSource);
+                        m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name : convertImages() cannot read " + strSource);
                         continue;
                     }
                     lstSources.Add(strSource);
@@ -70,7 +70,7 @@ namespace ImageViewerPro
             }
             catch (Exception ex)
             {
-                m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name : unlockPDF()" + ex);
+                m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name : convertImages()" + ex);
             }
             finally
             {

@@ -550,14 +550,14 @@ namespace ImageViewerPro
         {
             try
             {
-                // Settings must validate before the tab switch and unlockPDF. A missing password
+                // Settings must validate before the tab switch and convertImages. A missing password
                 // leaves the user on the current tab.
                 if (!setCommonSettings())
                     return;
                 Common.Preview = false;
                 // Tab 3 follows the settings tab. sysback goes to 0 and btnback goes to 1.
                 tabControl_pages.SelectedIndex = 3;
-                unlockPDF();
+                convertImages();
 
             }
             catch (Exception ex)
