@@ -185,8 +185,6 @@ namespace ImageViewerPro
         /// </summary>
         private void ProcessConversion(String p_source)
         {            
-            var sourceFileName = p_source;
-
             // With the tables as built, this yields one vector entry ("cdr") and one raster entry
             // ("jpg"), so the nested loops run exactly once.
             var (availableVectorImageFormats, availableImageFormats) = GetAvailableImageFormats();
@@ -194,28 +192,25 @@ namespace ImageViewerPro
             // convert files
             foreach (var vectorImageFormat in availableVectorImageFormats)
             {
-                var imageFormat = vectorImageFormat.Key;
                 var vectorRasterizationOptions = vectorImageFormat.Value;               
-
-                var DocumentPathConvertd = sourceFileName;
 
                 foreach (var availableImageFormat in availableImageFormats)
                 {                   
 
-                    // the path to the documents
+                    // the Converted folder beside the executable
 
-                    var DocumentPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\Converted";
-                    if (!Directory.Exists(DocumentPath))
+                    var convertedPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\Converted";
+                    if (!Directory.Exists(convertedPath))
                     {
-                        Directory.CreateDirectory(DocumentPath);
+                        Directory.CreateDirectory(convertedPath);
                     }
                     // A source converted before keeps its file. A new one is named by the count of
                     // recorded files and its file name with the extension, so sources of one name
                     // with other extensions or from other folders never share a file.
-                    DocumentPath = ConvertedFiles.ContainsKey(p_source) ? ConvertedFiles[p_source] : DocumentPath + "\\" + ConvertedFiles.Count + "_" + Path.GetFileName(sourceFileName) + ".jpg";
+                    convertedPath = ConvertedFiles.ContainsKey(p_source) ? ConvertedFiles[p_source] : convertedPath + "\\" + ConvertedFiles.Count + "_" + Path.GetFileName(p_source) + ".jpg";
                     try
                     {
-                        using (var image = Aspose.Imaging.Image.Load(DocumentPathConvertd))
+                        using (var image = Aspose.Imaging.Image.Load(p_source))
                         {
                             // Create new instance of ImageOptionsBase
                             Aspose.Imaging.ImageOptionsBase imageOptions = availableImageFormat.Value.Clone();
@@ -225,20 +220,19 @@ namespace ImageViewerPro
                             {
                                 // This is the same options instance held in the format table, not
                                 // a copy, so the page size set here stays on it for any later use.
-                                Aspose.Imaging.ImageOptions.VectorRasterizationOptions options = vectorRasterizationOptions;
                                 // The page is sized to the image's own width and height, so the
                                 // drawing is rasterized at its native size.
-                                options.PageWidth = image.Width;
-                                options.PageHeight = image.Height;
-                                imageOptions.VectorRasterizationOptions = options;
+                                vectorRasterizationOptions.PageWidth = image.Width;
+                                vectorRasterizationOptions.PageHeight = image.Height;
+                                imageOptions.VectorRasterizationOptions = vectorRasterizationOptions;
                             }
 
-                            image.Save(DocumentPath, imageOptions);
+                            image.Save(convertedPath, imageOptions);
                             // The first recorded result for a source path is kept; a later
                             // conversion of the same path still writes the file but leaves the
                             // entry unchanged.
                             if (!ConvertedFiles.ContainsKey(p_source))
-                                ConvertedFiles.Add(p_source, DocumentPath);
+                                ConvertedFiles.Add(p_source, convertedPath);
                         }
                     }
                     catch (Exception ex)
@@ -249,16 +243,15 @@ namespace ImageViewerPro
                             Bitmap bitmap = TargaImage.LoadTargaImage(p_source);
                             // Saved under the name the main path chose, so "a.tga" becomes
                             // "0_a.tga.jpg" when it is the first file recorded.
-                            string Imgname = DocumentPath;
                             try
                             {
-                                bitmap.Save(Imgname, System.Drawing.Imaging.ImageFormat.Jpeg);
+                                bitmap.Save(convertedPath, System.Drawing.Imaging.ImageFormat.Jpeg);
                                 if (!ConvertedFiles.ContainsKey(p_source))
-                                    ConvertedFiles.Add(p_source, Imgname);
+                                    ConvertedFiles.Add(p_source, convertedPath);
                             }
                             catch (Exception e)
                             {
-                                m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name : ProcessConversion() cannot save " + Imgname + " " + e);
+                                m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name : ProcessConversion() cannot save " + convertedPath + " " + e);
                             }
                             bitmap.Dispose();
                         }
@@ -331,7 +324,7 @@ namespace ImageViewerPro
         {
             m_frmLoading = new frmLoading();
             PictureBox pb1 = new PictureBox();
-            pb1.Image = (System.Drawing.Image)ImageViewerPro.Properties.Resources.gears_an;
+            pb1.Image = ImageViewerPro.Properties.Resources.gears_an;
             pb1.Location = new System.Drawing.Point(this.Width / 2 - 50, this.Height / 2 - 100);
             pb1.Size = new System.Drawing.Size(73, 68);
             m_frmLoading.Controls.Add(pb1);

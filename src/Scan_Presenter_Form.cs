@@ -230,8 +230,7 @@ namespace ImageViewerPro
                         string convertedvalue = null;
                         if (ConvertedFiles.ContainsKey(gv_Files.Rows[0].Cells[0].Value.ToString()))
                         {
-                            var get_Val = ConvertedFiles.TryGetValue(gv_Files.Rows[0].Cells[0].Value.ToString(), out convertedvalue);
-                            if (get_Val)
+                            if (ConvertedFiles.TryGetValue(gv_Files.Rows[0].Cells[0].Value.ToString(), out convertedvalue))
                             {
                                 p.Image = Image.FromFile(convertedvalue);
                             }
@@ -243,8 +242,7 @@ namespace ImageViewerPro
                         string convertedvalue = null;
                         if (ConvertedFiles.ContainsKey(gv_Files.Rows[0].Cells[0].Value.ToString()))
                         {
-                            var get_Val = ConvertedFiles.TryGetValue(gv_Files.Rows[0].Cells[0].Value.ToString(), out convertedvalue);
-                            if (get_Val)
+                            if (ConvertedFiles.TryGetValue(gv_Files.Rows[0].Cells[0].Value.ToString(), out convertedvalue))
                             {
                                 p.Image = Image.FromFile(convertedvalue);
                             }
@@ -312,8 +310,7 @@ namespace ImageViewerPro
                         string convertedvalue = null;
                         if (ConvertedFiles.ContainsKey(gv_Files.Rows[gv_Files.Rows.Count - 1].Cells[0].Value.ToString()))
                         {
-                            var get_Val = ConvertedFiles.TryGetValue(gv_Files.Rows[gv_Files.Rows.Count - 1].Cells[0].Value.ToString(), out convertedvalue);
-                            if (get_Val)
+                            if (ConvertedFiles.TryGetValue(gv_Files.Rows[gv_Files.Rows.Count - 1].Cells[0].Value.ToString(), out convertedvalue))
                             {
                                 p.Image = Image.FromFile(convertedvalue);
                             }
@@ -385,8 +382,7 @@ namespace ImageViewerPro
                         string convertedvalue = null;
                         if (ConvertedFiles.ContainsKey(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString()))
                         {
-                            var get_Val = ConvertedFiles.TryGetValue(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString(), out convertedvalue);
-                            if (get_Val)
+                            if (ConvertedFiles.TryGetValue(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString(), out convertedvalue))
                             {
                                 p.Image = Image.FromFile(convertedvalue);
                             }
@@ -398,8 +394,7 @@ namespace ImageViewerPro
                         string convertedvalue = null;
                         if (ConvertedFiles.ContainsKey(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString()))
                         {
-                            var get_Val = ConvertedFiles.TryGetValue(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString(), out convertedvalue);
-                            if (get_Val)
+                            if (ConvertedFiles.TryGetValue(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString(), out convertedvalue))
                             {
                                 p.Image = Image.FromFile(convertedvalue);
                             }
@@ -475,8 +470,7 @@ namespace ImageViewerPro
                         string convertedvalue = null;
                         if (ConvertedFiles.ContainsKey(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString()))
                         {
-                            var get_Val = ConvertedFiles.TryGetValue(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString(), out convertedvalue);
-                            if (get_Val)
+                            if (ConvertedFiles.TryGetValue(gv_Files.Rows[Common.PreNext].Cells[0].Value.ToString(), out convertedvalue))
                             {
                                 p.Image = Image.FromFile(convertedvalue);
                             }
