@@ -7,7 +7,6 @@ using System.Data;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using SysLocalLibrary;
 
@@ -20,7 +19,6 @@ namespace ImageViewerPro
         /// an alert when a required password is missing, and false after logging any exception, so
         /// callers must stop on false.
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
         private bool setCommonSettings(bool p_isPreview = false)
         {
             bool isSuccessful = false;
@@ -83,7 +81,6 @@ namespace ImageViewerPro
             return isSuccessful;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
         private void sysnextpage_Click(object sender, EventArgs e)
         {
             // Removing each handler before adding it keeps exactly one subscription however many
@@ -154,7 +151,6 @@ namespace ImageViewerPro
                 m_frmLoading.Invoke(new MethodInvoker(delegate() { m_frmLoading.Close(); }));
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
         private void sysback_Click(object sender, EventArgs e)
         {
             try
@@ -170,7 +166,6 @@ namespace ImageViewerPro
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
         private void btnback_Click(object sender, EventArgs e)
         {
             try
@@ -205,7 +200,6 @@ namespace ImageViewerPro
             objPanel.Dispose();
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
         private void sysfirstimage_Click(object sender, EventArgs e)
         {
             try
@@ -288,7 +282,6 @@ namespace ImageViewerPro
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
         private void syslastimage_Click(object sender, EventArgs e)
         {
             try
@@ -350,7 +343,6 @@ namespace ImageViewerPro
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
         private void gv_Files_CellClick(object sender, DataGridViewCellEventArgs e)
         {
             // Only CurrentIndex follows the grid selection. The preview position PreNext is not
@@ -358,7 +350,6 @@ namespace ImageViewerPro
             Common.CurrentIndex = gv_Files.CurrentCell.RowIndex;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
         private void sysprevious_Click(object sender, EventArgs e)
         {
             try
@@ -430,7 +421,6 @@ namespace ImageViewerPro
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
         private void sysnext_Click(object sender, EventArgs e)
         {
             try
@@ -506,7 +496,6 @@ namespace ImageViewerPro
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
         private void chkaddencryption_CheckedChanged(object sender, EventArgs e)
         {
             try
@@ -539,7 +528,6 @@ namespace ImageViewerPro
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
         private void btnconvert_Click(object sender, EventArgs e)
         {
             try
@@ -560,7 +548,6 @@ namespace ImageViewerPro
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
         private void btnpreview_Click(object sender, EventArgs e)
         {
             try
@@ -592,7 +579,6 @@ namespace ImageViewerPro
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
         private void cmb_pagesize_KeyDown(object sender, KeyEventArgs e)
         {
             // Delete is swallowed and every typed key is rejected in the handler below. The page
@@ -601,13 +587,11 @@ namespace ImageViewerPro
                 e.Handled = true;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
         private void cmb_pagesize_KeyPress(object sender, KeyPressEventArgs e)
         {
             e.Handled = true;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
         private void cmb_pagesize_SelectedIndexChanged(object sender, EventArgs e)
         {
             try
@@ -622,7 +606,6 @@ namespace ImageViewerPro
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
         private void rdo_landscape_CheckedChanged(object sender, EventArgs e)
         {
             try
@@ -639,7 +622,6 @@ namespace ImageViewerPro
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
         private void cmbconversiontype_SelectedIndexChanged(object sender, EventArgs e)
         {
             try
