@@ -158,7 +158,7 @@ namespace ImageViewerPro
             }
             catch (Exception ex)
             {
-                m_objLogFile.Error("Class Name: " + this.m_strclassName + "Function Name: radio_print_CheckedChanged()" + ex);
+                m_objLogFile.Error("Class Name: " + this.m_strclassName + "Function Name: chkpermissions_CheckedChanged()" + ex);
             }
         }
 

@@ -257,7 +257,7 @@ namespace ImageViewerPro
                 }
                 catch (Exception ex)
                 {
-                    m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name: btn_merge_Click()" + ex);
+                    m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name: sysfirstimage_Click()" + ex);
                 }
                 // PreNext is a zero-based row index, while the label is one-based, so the first
                 // image shows as "1/N".
@@ -321,7 +321,7 @@ namespace ImageViewerPro
                 }
                 catch (Exception ex)
                 {
-                    m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name: btn_merge_Click()" + ex);
+                    m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name: syslastimage_Click()" + ex);
                 }
                 // Points at the last row. Example: with 5 rows PreNext becomes 4 and the label
                 // reads "5/5".
@@ -403,7 +403,7 @@ namespace ImageViewerPro
                 }
                 catch (Exception ex)
                 {
-                    m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name: btn_merge_Click()" + ex);
+                    m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name: sysprevious_Click()" + ex);
                 }
 
                 p.SizeMode = PictureBoxSizeMode.AutoSize;
@@ -478,7 +478,7 @@ namespace ImageViewerPro
                 }
                 catch (Exception ex)
                 {
-                    m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name: btn_merge_Click()" + ex);
+                    m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name: sysnext_Click()" + ex);
                 }
 
                 p.SizeMode = PictureBoxSizeMode.AutoSize;
@@ -524,7 +524,7 @@ namespace ImageViewerPro
             }
             catch (Exception ex)
             {
-                m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name: radio_print_CheckedChanged()" + ex);
+                m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name: chkaddencryption_CheckedChanged()" + ex);
             }
         }
 
@@ -544,7 +544,7 @@ namespace ImageViewerPro
             }
             catch (Exception ex)
             {
-                m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name : sysButton2_Click()" + ex);
+                m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name : btnconvert_Click()" + ex);
             }
         }
 
@@ -851,7 +851,7 @@ namespace ImageViewerPro
             }
             catch (Exception ex)
             {
-                m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name : ChkPermissionPass_CheckedChanged()" + ex);
+                m_objLogFile.Error("Class Name: " + m_strclassName + "Function Name : cmbconversiontype_SelectedIndexChanged()" + ex);
             }
         }
 
